@@ -83,6 +83,12 @@ namespace Bmsfel
 		// コンストラクタ //
 		////////////////////
 		
+		/// <summary>
+		/// ParseFile, WriteBmsToFile の shift_jis を使えるようにコードページを登録します
+		/// </summary>
+		static BmsLexer()
+		{ Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); }
+
 		private BmsLexer()
 		{
 			nextHandler = null;
@@ -309,6 +315,40 @@ namespace Bmsfel
 			return null;
 		}
 		
+		/// <summary>
+		/// 値を 36 進数 2 桁ずつのオブジェとして解析し、小節内の位置へ即座に配置します。<br/>
+		/// 01 チャンネルは同じ小節の k 行目を NextChannel の k 番目へ配置します。
+		/// </summary>
+		private LexHandler ObjectArray() {
+			// オブジェは小節長の読み込みが済んだ二度目の解析でのみ処理します
+			if(!isBarChangeLoaded)
+				return null;
+			string data = line.Trim();
+			if(!Regex.Match(data, @"^([0-9a-zA-Z]{2})+$").Success)
+				throw new BmsParseException("オブジェの値に 36 進数 2 桁の並び以外が指定されました。", null, lineNumber);
+			BmsChannel ch = bms.Channels[channelNumber];
+			if(ch == null) {
+				ch = new BmsChannel(channelNumber);
+				bms.Channels.Set(ch);
+			}
+			if(channelNumber == "01") {
+				for(int k = 0; k < ch01Count[bar]; k++) {
+					if(ch.NextChannel == null)
+						ch.NextChannel = new BmsChannel(channelNumber);
+					ch = ch.NextChannel;
+				}
+				ch01Count[bar]++;
+			}
+			int n = data.Length / 2;
+			int pos = bms.Bars.GetChannelPositionAt(bar);
+			for(int i = 0; i < n; i++) {
+				BmsWord word = data.Substring(i * 2, 2);
+				if(word != BmsWord.MIN)
+					ch[pos + bms.Bars[bar].Value * i / n] = word;
+			}
+			return null;
+		}
+
 		/// <summary>
 		/// 異常ルートから行末へ飛ぶためのハンドラ
 		/// </summary>

@@ -9,7 +9,7 @@ namespace Bmsfel
 		
 		public BmsChannelTable()
 		{
-			ary = new BmsChannel[BmsWord.MAX.Value];
+			ary = new BmsChannel[BmsWord.MAX.Value + 1];
 		}
 
 		public virtual int Length
