@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Bmsfel
 {
@@ -42,7 +43,7 @@ namespace Bmsfel
 		}
 
 		public void Set(string ratioStr)
-			{ Ratio = Convert.ToDouble(ratioStr); }
+			{ Ratio = Convert.ToDouble(ratioStr, CultureInfo.InvariantCulture); }
 
 		public void SetDefault()
 			{ this.val = DEFAULT.val; }

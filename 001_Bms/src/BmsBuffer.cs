@@ -132,7 +132,7 @@ namespace Bmsfel
 		/// 得られる値は BmsWord です
 		/// </summary>
 		public virtual BmsWord[] GetValue(params int[] indices)
-		{ return (BmsWord[])ary.GetValue(indices); }
+		{ return Array.ConvertAll(indices, i => this[i]); }
 
 		/// <summary>
 		/// value には BmsWord が渡されることが前提です。
@@ -186,7 +186,7 @@ namespace Bmsfel
 		/// 指定された index の要素まで調べます
 		/// </remarks>
 		public virtual int LastIndexOf(BmsWord value, int startIndex)
-		{ return LastIndexOf(value, startIndex, ary.Length - startIndex); }
+		{ return LastIndexOf(value, startIndex, startIndex + 1); }
 		
 		/// <summary>
 		/// startIndex 番目から count 個の要素の値が [value] か

@@ -85,7 +85,7 @@ namespace Bmsfel
 			}
 		}
 
-		public BmsChannel Clone()
+		public override BmsChannel Clone()
 		{
 			BmsChannel newInstance = new BmsChannel();
 			newInstance.ary = (BmsWord[])ary.Clone();
@@ -102,7 +102,7 @@ namespace Bmsfel
 		{
 			foreach(int i in indices)
 				ExtendArrayOver(i);
-			return (BmsWord[])ary.GetValue(indices);
+			return base.GetValue(indices);
 		}
 
 		public override void SetValue(BmsWord value, params int[] indices)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -48,7 +49,7 @@ namespace Bmsfel
 		/// <returns>解析した BMS クラス</returns>
 		public static BmsBms ParseFile(string path)
 		{
-			using(Stream stream = File.Open(path, FileMode.Open)) {
+			using(Stream stream = File.OpenRead(path)) {
 				using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("shift_jis"))) {	
 					return ParseReader(reader);
 				}
@@ -305,7 +306,7 @@ namespace Bmsfel
 			if(isBarChangeLoaded)
 				return null;
 			try {
-				barRatio = Convert.ToDouble(line.Trim());
+				barRatio = Convert.ToDouble(line.Trim(), CultureInfo.InvariantCulture);
 			} catch(FormatException e) {
 				throw new BmsParseException("小節長変更の値指定が不正です。", e, lineNumber);
 			}
@@ -385,7 +386,7 @@ namespace Bmsfel
 			int lastBarIndex = bms.LastBarIndexOfNonZeroWord;
 			for(int i = 0; i <= lastBarIndex; i++) {
 				if(bms.Bars[i].IsNotDefault)
-					writer.WriteLine("#{0:D3}{1}:{2:F6}", i, "02", bms.Bars[i].Ratio);
+					writer.WriteLine("#{0:D3}{1}:{2}", i, "02", bms.Bars[i].Ratio.ToString("F6", CultureInfo.InvariantCulture));
 				foreach(BmsChannel chObj in bms.Channels)	
 				for(BmsChannel ch = chObj; ch != null; ch = ch.NextChannel) {
 					string songStr = ch.ToStringLength(bms.Bars.GetChannelPositionAt(i), bms.Bars[i].Value);

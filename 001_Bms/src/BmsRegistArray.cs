@@ -143,7 +143,7 @@ namespace Bmsfel
 			return this.LastIndexOf(value, ary.Length - 1, ary.Length);
 		}
 		public virtual int LastIndexOf(string value, int startIndex) {
-			return this.LastIndexOf(value, startIndex, ary.Length - startIndex);
+			return this.LastIndexOf(value, startIndex, startIndex + 1);
 		}
 		public virtual int LastIndexOf(string value, int startIndex, int count) {
 			return Array.LastIndexOf(ary, value, startIndex, count);

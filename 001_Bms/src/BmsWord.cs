@@ -97,7 +97,7 @@ namespace Bmsfel
 		/// <param name="msb">Bms の上位値</param>
 		/// <param name="lsb">Bms の下位値</param>
 		public BmsWord(char msb, char lsb) {
-			this.val = BmsWord.CharToShort(msb, lsb);
+			this.val = BmsWord.CharToShort(Char.ToUpper(msb), Char.ToUpper(lsb));
 		}
 
 		/// <value>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Bmsfel;
@@ -35,6 +36,9 @@ namespace Bmsfel.Tests
 			Assert.Equal(1, c.IndexOf(2));
 			Assert.Equal(3, c.IndexOf(2, 2));
 			Assert.Equal(-1, c.IndexOf(9));
+			Assert.Equal(1, c.LastIndexOf(2, 2));
+			Assert.Equal(3, c.LastIndexOf(2));
+			Assert.Equal(new[] { 2, 3 }, c.GetValue(1, 4).Select(w => (int)w.Value));
 			Assert.Equal("0102", Buffer(1, 0, 0, 0, 2, 0, 0, 0).ToString());
 			Assert.Equal("010203", Buffer(1, 0, 2, 0, 3, 0).ToString());
 			Assert.Equal("0003", Buffer(0, 0, 0, 1, 0, 0, 3, 0).ToStringLength(4, 4));
@@ -56,13 +60,20 @@ namespace Bmsfel.Tests
 			ch.NextChannel[1] = 0;
 			Assert.True(clone.Number == "01" && clone[5000] == "0Z" && clone.NextChannel[1] == 2);
 			Assert.NotSame(ch.NextChannel, clone.NextChannel);
+			BmsChannel merged = Assert.IsType<BmsChannel>(clone.Merge(1, ch.NextChannel));
+			Assert.True(merged.Number == "01" && merged[5000] == "0Z" && merged.NextChannel[1] == 2);
+			Assert.True(ch.GetValue(5000, 9000).Length == 2 && ch.Length == 11520);
 		}
 
 		[Fact]
 		public void BarsConvertRatiosAndShift()
 		{
 			Assert.Equal(288, new BmsBar(0.75).Value);
-			Assert.Equal(1.5, new BmsBar("1.5").Ratio);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			double ratio = new BmsBar("1.5").Ratio;
+			CultureInfo.CurrentCulture = culture;
+			Assert.Equal(1.5, ratio);
 			Assert.Throws<ArgumentOutOfRangeException>(() => new BmsBar(0.0));
 			Assert.Throws<ArgumentOutOfRangeException>(() => { BmsBar bar = BmsBar.DEFAULT; bar.Value = 0; });
 			BmsBarArray bars = new BmsBarArray();
@@ -108,6 +119,7 @@ namespace Bmsfel.Tests
 			wavs["0a"] = "a.wav";
 			wavs[new BmsWord("ZZ")] = "z.wav";
 			Assert.True(wavs[10] == "a.wav" && wavs[1295] == "z.wav" && wavs.Count == 2);
+			Assert.True(wavs.LastIndexOf("a.wav", 100) == 10 && wavs.LastIndexOf("z.wav", 1000) == -1);
 			List<string> names = new List<string>();
 			foreach(string name in wavs) names.Add(name);
 			Assert.Equal(new[] { "a.wav", "z.wav" }, names);
@@ -134,6 +146,7 @@ namespace Bmsfel.Tests
 			BmsWord w = new BmsWord("1a");
 			Assert.Equal(46, w.Value);
 			Assert.Equal(46, new BmsWord('1', 'A').Value);
+			Assert.Equal(1270, new BmsWord('z', 'a').Value);
 			Assert.Equal("1A", new BmsWord(46).ToString());
 			Assert.True(BmsWord.MAX == "ZZ" && BmsWord.MAX == 1295);
 			Assert.Throws<ArgumentOutOfRangeException>(() => new BmsWord(1296));

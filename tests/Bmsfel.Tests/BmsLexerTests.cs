@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Bmsfel;
 using Xunit;
@@ -10,7 +11,10 @@ namespace Bmsfel.Tests
 		[Fact]
 		public void ParseFilePlacesObjectsInBarsAndChains()
 		{
-			BmsBms bms = BmsLexer.ParseFile(SampleTests.Chart);
+			BmsBms bms;
+			// 他のプログラムが読み取りで開いていても読める
+			using(File.Open(SampleTests.Chart, FileMode.Open, FileAccess.Read, FileShare.Read))
+				bms = BmsLexer.ParseFile(SampleTests.Chart);
 			Assert.Equal("テスト曲", bms.Headers["title"]);
 			Assert.Equal("120", bms.Headers["BPM"]);
 			Assert.Equal("bgm.wav", bms.Wavs["03"]);
@@ -49,9 +53,13 @@ namespace Bmsfel.Tests
 		[Fact]
 		public void WriteGivesShortestLinesThatReadBack()
 		{
+			// 小数点がカンマの文化圏でも小節長は . で読み書きする
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			BmsBms bms = BmsLexer.ParseFile(SampleTests.Chart);
 			StringWriter writer = new StringWriter();
 			BmsLexer.WriteBmsToWriter(bms, writer);
+			CultureInfo.CurrentCulture = culture;
 			string text = writer.ToString();
 			Assert.StartsWith("#TITLE テスト曲" + writer.NewLine + "#GENRE Test" + writer.NewLine + "#ARTIST Bmsfel" + writer.NewLine, text);
 			foreach(string line in new[] { "#BPM 120", "#WAV03 bgm.wav", "#BMP01 back.bmp", "#00102:0.750000",
