@@ -228,7 +228,7 @@ namespace Bmsfel
 		/// <summary>
 		/// 指定された index 以下を文字列へ変換します
 		/// </summary>
-		public virtual string ToStinrgTo(int from, int to)
+		public virtual string ToStringTo(int from, int to)
 		{ return ToStringLength(from, to - from + 1); }
 
 		/// <summary>
