@@ -223,10 +223,9 @@ namespace Bmsfel
 		/// 行頭の "#" の次の文字が数字かアルファベットかによって小節・ヘッダのやり分けを施します。
 		/// </summary>
 		private LexHandler IsHeaderOrBar() {
-			Match m;
-			if((m = Regex.Match(line, @"^[0-9]")).Success)
+			if(Regex.Match(line, @"^[0-9]").Success)
 				return new LexHandler(this.Bar);
-			else if((m = Regex.Match(line, @"^[a-zA-Z]")).Success)
+			else if(Regex.Match(line, @"^[a-zA-Z]").Success)
 				return new LexHandler(this.HeaderKey);
 			throw new BmsParseException("ヘッダのキーや小節番号の指定に英数字以外が指定されました。", null, lineNumber);
 		}

@@ -152,8 +152,7 @@ namespace Bmsfel
 		/// <returns>BMS フォーマットのラージフォーマット</returns>
 		public override string ToString()
 		{
-			char[] newString = new char[2]{TABLE[val / 36], TABLE[val % 36]};
-			return new string(newString);
+			return new string(new char[2]{TABLE[val / 36], TABLE[val % 36]});
 		}
 		public override bool Equals(object o){
 			if(o == null) return false;
