@@ -324,7 +324,7 @@ namespace Bmsfel
 		{
 			BmsBuffer newInstance = new BmsBuffer(length);
 			for(int i = 0; from + i < ary.Length && i < newInstance.ary.Length; i++) {
-				if(this[from + i] != "00") newInstance[i] = this[from + i];
+				if(this[from + i] != BmsWord.MIN) newInstance[i] = this[from + i];
 			}
 			return newInstance;
 		}

@@ -101,7 +101,7 @@ namespace Bmsfel
 			bar = 0;
 			channelNumber = 0;
 			barRatio = 1;
-			ch01Count = new int[1000];
+			ch01Count = new int[BmsBarArray.LENGTH];
 			isBarChangeLoaded = false;
 		}
 
