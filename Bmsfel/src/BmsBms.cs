@@ -87,9 +87,9 @@ namespace Bmsfel
 		/// </value>
 		public int LastBarIndexOfNonZeroWord {
 			get{
-				int chFirstIdx = this.channels.LastIndexOfNonZeroWord;
+				int chLastIdx = this.channels.LastIndexOfNonZeroWord;
 				for (int i = 0;; i++) {
-					if (bars.GetChannelPositionAt(i) > chFirstIdx)
+					if (bars.GetChannelPositionAt(i) > chLastIdx)
 						return i - 1;
 				}
 			}

@@ -109,9 +109,9 @@ namespace Bmsfel
 		/// href="http://msdn.microsoft.com/library/ja/default.asp?url=/library/ja/cpref/html/frlrfSystemCollectionsHashtableClassCloneTopic.asp">リファレンス</a>
 		/// </summary>
 		public virtual BmsHeader Clone() {
-			BmsHeader logicaCloneInstance  = new BmsHeader();
-			logicaCloneInstance.self = (Hashtable)self.Clone();
-			return logicaCloneInstance;
+			BmsHeader newInstance = new BmsHeader();
+			newInstance.self = (Hashtable)self.Clone();
+			return newInstance;
 		}
 
 		/// <summary>
